@@ -1,0 +1,15 @@
+namespace FeatureFlagDotNetHelper
+{
+    /// <summary>
+    /// Feature flag lookups and update channel values are returned as raw ints.
+    /// </summary>
+    public interface IFeatureFlagDotNetHelperStub
+    {
+        /// <summary>
+        /// The flag's status comes back through the ref argument, separately from the bool result.
+        /// </summary>
+        bool IsFeatureEnabled(string strFeatureKey, ref FEATURE_FLAG_STATUS FeatureFlagStatus);
+        int GetUpdaterChannelingConfig();
+        int GetSelectedUpdaterChannelFromLD();
+    }
+}

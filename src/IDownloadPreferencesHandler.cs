@@ -1,0 +1,33 @@
+using LibGacsClientService.Net;
+using System;
+
+namespace Obrotro.Settings.Handlers
+{
+    /// <summary>
+    /// Handles the string download path. The bool in GetDownloadPath tells the caller whether
+    /// policy controls the path, in which case it is read-only.
+    /// </summary>
+    public interface IDownloadPreferencesHandler : IGenericSettingsHandler<string>, ISettingsNotifier, IDisposable
+    {
+        /// <summary>
+        /// Sets the Download path
+        /// Raises an Event for UI to pickup and confirm change
+        /// </summary>
+        bool SetDownloadPath(string path);
+
+        /// <summary>
+        /// Gets the current download path.
+        /// </summary>
+        /// <returns>Tuple containing (path, isPolicy) where:
+        /// - path: Either the system/user path or the download path specified by user
+        /// - isPolicy: true if controlled by policy (read-only), false if user-configurable</returns>
+        (string path, bool isPolicy) GetDownloadPath();
+
+        /// <summary>
+        /// A path-specific event that is separate from the generic SettingChanged event, so
+        /// subscribers may need to listen to both.
+        /// </summary>
+        public event EventHandler<DownloadPathChangedEventArgs> DownloadPathChanged;
+
+    }
+}
