@@ -29,14 +29,14 @@ namespace Obrotro.Settings.Handlers
         /// <summary>
         /// Gets the current Auto Update setting state.
         /// </summary>
-        /// <returns>Tuple containing (enabled, policyControlled) where:
+        /// <returns>Tuple containing (enabled, isModifiable) where:
         /// - enabled: true if AutoUpdate is enabled, false if disabled
-        /// - policyControlled: true if controlled by policy (read-only), false if user-configurable
+        /// - isModifiable: true if user-configurable, false if controlled by policy (read-only)
         /// </returns>
-        public (bool enabled, bool policyControlled) GetAutoUpdateSetting()
+        public (bool enabled, bool isModifiable) GetAutoUpdateSetting()
         {
-            // Same result as GetSetting(); when policy controls the setting, the flag is read-only
-            // for the caller.
+            // Same result as GetSetting(); when policy controls the setting, isModifiable is false
+            // and the flag is read-only for the caller.
             return GetSetting();
         }
     }

@@ -30,13 +30,13 @@ namespace Obrotro.Settings.Handlers
         /// <summary>
         /// Gets the current Customer Experience Improvement Program (CEIP) participation state.
         /// </summary>
-        /// <returns>Tuple containing (enabled, policyControlled) where:
+        /// <returns>Tuple containing (enabled, isModifiable) where:
         /// - enabled: true if CEIP is enabled, false if disabled
-        /// - policyControlled: true if controlled by policy (read-only), false if user-configurable
+        /// - isModifiable: true if user-configurable, false if controlled by policy (read-only)
         /// </returns>
-        public (bool enabled, bool policyControlled) GetCEIPSetting()
+        public (bool enabled, bool isModifiable) GetCEIPSetting()
         {
-            // The policyControlled flag comes straight from the base class; a true value means the
+            // The isModifiable flag comes straight from the base class; a false value means the
             // caller must not offer the setting for editing.
             return GetSetting();
         }

@@ -24,10 +24,10 @@ namespace Obrotro.Settings.Handlers
         /// <summary>
         /// Gets the current NTLM SSO setting state.
         /// </summary>
-        /// <returns>Tuple containing (enabled, policyControlled) where:
+        /// <returns>Tuple containing (enabled, isModifiable) where:
         /// - enabled: true if NTLM SSO is enabled, false if disabled
-        /// - policyControlled: true if controlled by policy (read-only), false if user-configurable</returns>
-        (bool enabled, bool policyControlled) GetSSOSetting();
+        /// - isModifiable: true if user-configurable, false if controlled by policy (read-only)</returns>
+        (bool enabled, bool isModifiable) GetSSOSetting();
 
         /// <summary>
         /// Event raised when NTLM SSO setting changes.

@@ -17,9 +17,9 @@ namespace Obrotro.Settings.Handlers
         /// <summary>
         /// Gets the current Auto Update setting state.
         /// </summary>
-        /// <returns>Tuple containing (enabled, policyControlled) where:
+        /// <returns>Tuple containing (enabled, isModifiable) where:
         /// - enabled: true if Auto-Update is enabled, false if disabled
-        /// - policyControlled: true if controlled by policy (read-only), false if user-configurable</returns>
-        public (bool enabled, bool policyControlled) GetAutoUpdateSetting();
+        /// - isModifiable: true if user-configurable, false if controlled by policy (read-only)</returns>
+        public (bool enabled, bool isModifiable) GetAutoUpdateSetting();
     }
 }

@@ -14,7 +14,7 @@ namespace Obrotro.Settings.Handlers
         /// Checks for policy first, then registry (user), then registry (system)
         /// </summary>
         /// <returns>The current DPI scaling option (Disable, Enable, or Default)</returns>
-        public (DPIScalingOption, bool) GetDPISetting();
+        public (DPIScalingOption option, bool isModifiable) GetDPISetting();
 
         /// <summary>
         /// Sets the DPI scaling option

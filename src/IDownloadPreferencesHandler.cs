@@ -5,7 +5,7 @@ namespace Obrotro.Settings.Handlers
 {
     /// <summary>
     /// Handles the string download path. The bool in GetDownloadPath tells the caller whether
-    /// policy controls the path, in which case it is read-only.
+    /// the user may change the path; it is false when policy controls it.
     /// </summary>
     public interface IDownloadPreferencesHandler : IGenericSettingsHandler<string>, ISettingsNotifier, IDisposable
     {
@@ -18,10 +18,10 @@ namespace Obrotro.Settings.Handlers
         /// <summary>
         /// Gets the current download path.
         /// </summary>
-        /// <returns>Tuple containing (path, isPolicy) where:
+        /// <returns>Tuple containing (path, isModifiable) where:
         /// - path: Either the system/user path or the download path specified by user
-        /// - isPolicy: true if controlled by policy (read-only), false if user-configurable</returns>
-        (string path, bool isPolicy) GetDownloadPath();
+        /// - isModifiable: true if user-configurable, false if controlled by policy (read-only)</returns>
+        (string path, bool isModifiable) GetDownloadPath();
 
         /// <summary>
         /// A path-specific event that is separate from the generic SettingChanged event, so

@@ -34,9 +34,9 @@ namespace Obrotro.Settings.Handlers
         /// <summary>
         /// Gets the current setting state.
         /// </summary>
-        /// <returns>Tuple containing (value, policyControlled) where:
+        /// <returns>Tuple containing (value, isModifiable) where:
         /// - value: current setting value
-        /// - policyControlled: true if controlled by policy (read-only), false if user-configurable</returns>
-        (T value, bool policyControlled) GetSetting();
+        /// - isModifiable: true if user-configurable, false if controlled by policy (read-only)</returns>
+        (T value, bool isModifiable) GetSetting();
     }
 }

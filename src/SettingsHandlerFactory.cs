@@ -1,4 +1,3 @@
-using Obrotro.Logging;
 using Microsoft.Win32;
 using FeatureFlagDotNetHelper;
 using LibGacsClientService.Net;

@@ -8,7 +8,7 @@ namespace FeatureFlagDotNetHelper
         /// <summary>
         /// The flag's status comes back through the ref argument, separately from the bool result.
         /// </summary>
-        bool IsFeatureEnabled(string strFeatureKey, ref FEATURE_FLAG_STATUS FeatureFlagStatus);
+        bool IsFeatureEnabled(string strFeatureKey, ref FeatureFlagDotNetHelper.FEATURE_FLAG_STATUS FeatureFlagStatus);
         int GetUpdaterChannelingConfig();
         int GetSelectedUpdaterChannelFromLD();
     }
