@@ -248,7 +248,6 @@ namespace Obrotro.Settings.Handlers
             }
 
             // 3. Check HKLM System Registry (Medium Priority - only if not found in policy)
-            bool systemKeyExists = false;
             // A system value overrides a GACS value because it is read later and assigns
             // currentValue.
             if (!policyFound && !string.IsNullOrEmpty(_config.SystemRegistryPath))
@@ -256,13 +255,12 @@ namespace Obrotro.Settings.Handlers
                 var (found, value) = TryReadRegistryValue(Registry.LocalMachine, _config.SystemRegistryPath, _config.RegistryValueName);
                 if (found)
                 {
-                    systemKeyExists = true;
                     currentValue = value;
                 }
             }
 
             // 4. Check HKCU User Settings (Lowest Priority - only if policy not found)
-            // If the policy is not found, and if system registry are not found, then look into user registry
+            // When no source gives a value, currentValue keeps the config's default.
             if (!policyFound && !string.IsNullOrEmpty(_config.UserRegistryPath))
             {
                 // A user value overrides both GACS and system values, but system and user entries
@@ -271,11 +269,6 @@ namespace Obrotro.Settings.Handlers
                 if (found)
                 {
                     currentValue = value;
-                }
-                else if (!systemKeyExists)
-                {
-                    // If system registry key was not found and the user registry key was not found, use default value
-                    currentValue = (T)_config.DefaultValue;
                 }
             }
 
