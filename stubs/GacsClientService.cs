@@ -92,8 +92,8 @@ namespace LibGacsClientService.Net
         {
             if (_overrides.TryGetValue((category, name), out object value) && value is T overridden)
                 return new GacsResponse<T>(true, overridden);
-            if (_delivered[category]?["settings"]?[name] is JsonValue node && node.TryGetValue(out T delivered))
-                return new GacsResponse<T>(true, delivered);
+            if (_delivered[category]?["settings"]?[name] is JsonValue node && node.TryGetValue(out T? delivered))
+                return new GacsResponse<T>(true, delivered!);
             return new GacsResponse<T>(false, default!);
         }
     }
