@@ -113,9 +113,13 @@ namespace Obrotro.Settings.Handlers
             // Cast assumes the enum values match the stored codes 0, 1 and 2 that ApplyDPIChange
             // tests for.
             var rawValue = (int)option;
-            // Unlike the base SetSetting, this ignores the modifiable flag, leaves the cached
-            // value unchanged and raises no event.
+            // Like the base SetSetting, this refuses a locked setting and updates the cached
+            // value; unlike it, it raises no event.
+            var (_, isModifiable) = GetSetting();
+            if (!isModifiable)
+                return false;
             ApplyDPIChange(rawValue);
+            SetInternalState(rawValue, isModifiable);
             return true;
         }
 

@@ -45,6 +45,7 @@ namespace Obrotro.Settings.Handlers.Tests
             ConfigManagerOn();
             var gacs = Gacs();
             var handler = new DPISettingsHandler(gacs);
+            handler.Initialize();
 
             handler.SetDPISetting(DPIScalingOption.Enable);
             Assert.Equal(1, Read(Registry.CurrentUser, UserPath, "Enable_DPI"));
@@ -54,6 +55,12 @@ namespace Obrotro.Settings.Handlers.Tests
             Assert.Null(Read(Registry.CurrentUser, UserPath, "Enable_DPI"));
             Assert.Equal(2, Read(Registry.CurrentUser, UserPath, "DpiAware"));
             Assert.False(gacs.GetBoolSettingAttribute("ICA Client", "DPI", "enable_DPI").IsSuccess);
+
+            Write(Registry.LocalMachine, @"Software\Policies\Obrotro\ICA Client\DPI", "Enable_DPI", 0, RegistryValueKind.DWord);
+            handler.Initialize();
+            Assert.False(handler.SetDPISetting(DPIScalingOption.Enable));
+            Assert.Equal((DPIScalingOption.Disable, false), handler.GetDPISetting());
+            Assert.Equal(2, Read(Registry.CurrentUser, UserPath, "DpiAware"));
         }
     }
 }

@@ -95,6 +95,7 @@ namespace Obrotro.Settings.Handlers.Tests
             Assert.Equal((DPIScalingOption.Disable, true), handler.GetDPISetting());
 
             Assert.True(handler.SetDPISetting(DPIScalingOption.Enable));
+            Assert.Equal((DPIScalingOption.Enable, true), handler.GetDPISetting());
             handler.Initialize();
             Assert.Equal((DPIScalingOption.Enable, true), handler.GetDPISetting());
             Assert.Equal("Enable DPI scaling", handler.GetDPIOptionDescription(DPIScalingOption.Enable));
