@@ -66,7 +66,7 @@ namespace Obrotro.Settings.Handlers
             };
 
             // Null paths reach listeners unchanged; a null NewValue never occurs here because
-            // ApplySettingChange returns early on null.
+            // ApplySettingChange refuses null.
             DownloadPathChanged?.Invoke(this, downloadArgs);
         }
 
@@ -78,8 +78,8 @@ namespace Obrotro.Settings.Handlers
         /// <returns>True if the path was successfully set, false otherwise.</returns>
         public bool SetDownloadPath(string path)
         {
-            // A null path makes ApplySettingChange return without writing, yet the cached value
-            // still becomes null and the event fires.
+            // A null path is refused by ApplySettingChange, so this returns false and the cached
+            // value stays.
             return SetSetting(path);
         }
 

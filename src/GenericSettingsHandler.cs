@@ -247,10 +247,11 @@ namespace Obrotro.Settings.Handlers
                 }
             }
 
-            // 3. Check HKLM System Registry (Medium Priority - only if not found in policy)
-            // A system value overrides a GACS value because it is read later and assigns
-            // currentValue.
-            if (!policyFound && !string.IsNullOrEmpty(_config.SystemRegistryPath))
+            // 3. Check HKLM System Registry (Medium Priority - only if neither policy nor a
+            // non-overridable GACS category locked the setting)
+            // A system value overrides an overridable GACS value because it is read later and
+            // assigns currentValue.
+            if (modifiable && !string.IsNullOrEmpty(_config.SystemRegistryPath))
             {
                 var (found, value) = TryReadRegistryValue(Registry.LocalMachine, _config.SystemRegistryPath, _config.RegistryValueName);
                 if (found)
@@ -259,12 +260,12 @@ namespace Obrotro.Settings.Handlers
                 }
             }
 
-            // 4. Check HKCU User Settings (Lowest Priority - only if policy not found)
+            // 4. Check HKCU User Settings (Lowest Priority - only if the setting is not locked)
             // When no source gives a value, currentValue keeps the config's default.
-            if (!policyFound && !string.IsNullOrEmpty(_config.UserRegistryPath))
+            if (modifiable && !string.IsNullOrEmpty(_config.UserRegistryPath))
             {
-                // A user value overrides both GACS and system values, but system and user entries
-                // never lock the setting.
+                // A user value overrides both overridable GACS and system values, but system and
+                // user entries never lock the setting.
                 var (found, value) = TryReadRegistryValue(Registry.CurrentUser, _config.UserRegistryPath, _config.RegistryValueName);
                 if (found)
                 {
@@ -292,8 +293,8 @@ namespace Obrotro.Settings.Handlers
                     var val = registryKey.GetValue(valueName, null);
                     if (val != null)
                     {
-                        // Conversion failures become default(T) but are still reported as found,
-                        // so a bad value can still lock policy.
+                        // Conversion failures throw and are reported as not found, so a bad value
+                        // cannot lock policy.
                         return (true, ConvertValue(val));
                     }
                 }
@@ -351,8 +352,8 @@ namespace Obrotro.Settings.Handlers
         /// <returns>The converted value of type T</returns>
         private T ConvertValue(object rawValue)
         {
-            // Any conversion error returns default(T); for example "yes" for a bool setting
-            // becomes false.
+            // Any conversion error is rethrown; for example "yes" for a bool setting throws and
+            // the caller counts the value as not found.
             try
             {
                 if (rawValue == null)
@@ -381,8 +382,7 @@ namespace Obrotro.Settings.Handlers
                 // Handle int conversion
                 else if (typeof(T) == typeof(int))
                 {
-                    // A non-numeric string falls through to ChangeType, which throws and ends in
-                    // default(T).
+                    // A non-numeric string falls through to ChangeType, which throws.
                     if (rawValue is int)
                         return (T)rawValue;
                     else if (rawValue is string s && int.TryParse(s, out int intVal))
@@ -394,7 +394,7 @@ namespace Obrotro.Settings.Handlers
             }
             catch
             {
-                return default(T)!;
+                throw;
             }
         }
 
@@ -404,9 +404,10 @@ namespace Obrotro.Settings.Handlers
         /// <param name="value">The new setting value to apply</param>
         private void ApplySettingChange(T value)
         {
-            // Null values skip every write, yet callers still update the cache and raise events.
+            // Null values are refused before any write, so callers keep the cache and raise no
+            // SettingChanged.
             if (value == null)
-                return;
+                throw new ArgumentNullException(nameof(value));
 
             // 1. Update GACS User Override if supported and CTX settings configured
             // Feature flag check

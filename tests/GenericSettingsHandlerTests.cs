@@ -41,9 +41,13 @@ namespace Obrotro.Settings.Handlers.Tests
             Write(Registry.LocalMachine, Path, "Value", 1, RegistryValueKind.DWord);
             Write(Registry.LocalMachine, PolicyPath, "Value", 0, RegistryValueKind.DWord);
 
-            var handler = Load(TestConfig(), "{\"Test\": {\"overridable\": true, \"settings\": {\"value\": true}}}");
+            string gacs = "{\"Test\": {\"overridable\": true, \"settings\": {\"value\": true}}}";
 
-            Assert.Equal((false, false), handler.GetSetting());
+            Assert.Equal((false, false), Load(TestConfig(), gacs).GetSetting());
+
+            // A policy value that does not convert counts as absent.
+            Write(Registry.LocalMachine, PolicyPath, "Value", "yes");
+            Assert.Equal((true, true), Load(TestConfig(), gacs).GetSetting());
         }
 
         [Fact]
@@ -54,6 +58,11 @@ namespace Obrotro.Settings.Handlers.Tests
             Assert.Equal((false, true), handler.GetCEIPSetting());
 
             ConfigManagerOn();
+            handler.Initialize();
+            Assert.Equal((true, false), handler.GetCEIPSetting());
+
+            // An older user value does not replace the enforced GACS value.
+            Write(Registry.CurrentUser, @"Software\Obrotro\ICA Client\CEIP", "Enable_CEIP", 0, RegistryValueKind.DWord);
             handler.Initialize();
             Assert.Equal((true, false), handler.GetCEIPSetting());
         }
