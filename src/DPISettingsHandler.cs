@@ -118,24 +118,24 @@ namespace Obrotro.Settings.Handlers
             var (_, isModifiable) = GetSetting();
             if (!isModifiable)
                 return false;
-            ApplyDPIChange(rawValue);
+            if (!ApplyDPIChange(rawValue))
+                return false;
             SetInternalState(rawValue, isModifiable);
             return true;
         }
 
         /// <summary>
         /// Writes the DPI choice to a GACS user override, when the flag is on, and to HKCU; values
-        /// other than 0, 1 and 2 write nothing.
+        /// other than 0, 1 and 2 write nothing. Returns false when GACS reports an override error;
+        /// HKCU is written either way.
         /// </summary>
-        private void ApplyDPIChange(int value)
+        private bool ApplyDPIChange(int value)
     {
+        // Stays null unless a GACS override call below reports an error.
+        CtxUtils.CLI.ICtxErrorCLI error = null;
         // For the new LD feature flag mechanism, we need to set both Enable_DPI and DpiAware keys
         if (CWAPlatformHelper.IsEnabledLdFeatureConfigManager())
         {
-            // The error reference is passed to GACS but never read afterwards, so override
-            // failures are not detected here.
-            CtxUtils.CLI.ICtxErrorCLI error = null;
-            
             // Set Enable_DPI based on the value
             if (value == 0 || value == 1) // Disable or Enable
             {
@@ -182,6 +182,7 @@ namespace Obrotro.Settings.Handlers
         {
             // Registry errors are non-critical for backward compatibility
         }
+        return error == null;
     }
 
      /// <summary>
