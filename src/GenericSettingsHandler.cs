@@ -220,6 +220,7 @@ namespace Obrotro.Settings.Handlers
                 }
             }
 
+            bool ctxFound = false;
             // 2. Check GACS Settings if Policy not found or not found yet
             // Feature flag specific check
             if (!policyFound && configManagerCheck && 
@@ -230,6 +231,7 @@ namespace Obrotro.Settings.Handlers
                 var (found, value) = TryReadCtxSettings(_config.CtxSettingsCategory, _config.CtxSettingsName);
                 if (found)
                 {
+                    ctxFound = true;
                     currentValue = value;
 
                     // Permission follows the category flag; a failed query keeps the setting user
@@ -249,6 +251,7 @@ namespace Obrotro.Settings.Handlers
 
             // 3. Check HKLM System Registry (Medium Priority - only if neither policy nor a
             // non-overridable GACS category locked the setting)
+            bool systemKeyExists = false;
             // A system value overrides an overridable GACS value because it is read later and
             // assigns currentValue.
             if (modifiable && !string.IsNullOrEmpty(_config.SystemRegistryPath))
@@ -256,12 +259,14 @@ namespace Obrotro.Settings.Handlers
                 var (found, value) = TryReadRegistryValue(Registry.LocalMachine, _config.SystemRegistryPath, _config.RegistryValueName);
                 if (found)
                 {
+                    systemKeyExists = true;
                     currentValue = value;
                 }
             }
 
             // 4. Check HKCU User Settings (Lowest Priority - only if the setting is not locked)
-            // When no source gives a value, currentValue keeps the config's default.
+            // If neither GACS nor the system registry gave a value, and the user registry has none,
+            // use the default
             if (modifiable && !string.IsNullOrEmpty(_config.UserRegistryPath))
             {
                 // A user value overrides both overridable GACS and system values, but system and
@@ -270,6 +275,11 @@ namespace Obrotro.Settings.Handlers
                 if (found)
                 {
                     currentValue = value;
+                }
+                else if (!systemKeyExists && !ctxFound)
+                {
+                    // If no GACS, system or user value was found, use default value
+                    currentValue = (T)_config.DefaultValue;
                 }
             }
 
