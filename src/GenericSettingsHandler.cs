@@ -421,30 +421,34 @@ namespace Obrotro.Settings.Handlers
 
             // 1. Update GACS User Override if supported and CTX settings configured
             // Feature flag check
+            bool ctxApplied = true;
             if (CWAPlatformHelper.IsEnabledLdFeatureConfigManager() &&
                 !string.IsNullOrEmpty(_config.CtxSettingsCategory) &&
                 !string.IsNullOrEmpty(_config.CtxSettingsName))
             {
-                // GACS write failures are swallowed inside, so only the registry write can fail
-                // the change.
-                ApplyCtxSettingsChange(value);
+                // A GACS override error fails the change once the registry has been written;
+                // exceptions from GACS are swallowed inside.
+                ctxApplied = ApplyCtxSettingsChange(value);
             }
 
             // 2. Update Registry (User and/or System)
             // Always apply registry change for backward compatibility / robustness.
             ApplyRegistryChange(value);
+            if (!ctxApplied)
+                throw new InvalidOperationException("GACS reported an error for the user override");
         }
 
         /// <summary>
         /// Applies a setting change to the GACS configuration as a user override.
         /// </summary>
         /// <param name="value">The new setting value to apply</param>
-        private void ApplyCtxSettingsChange(T value)
+        /// <returns>False when GACS reports an override error</returns>
+        private bool ApplyCtxSettingsChange(T value)
         {
+            // Stays null unless a GACS override call below reports an error.
+            CtxUtils.CLI.ICtxErrorCLI error = null;
             try
             {
-                // The error out-value is never inspected, so GACS rejections go unnoticed.
-                CtxUtils.CLI.ICtxErrorCLI error = null;
                 if (typeof(T) == typeof(bool))
                 {
                     _gacsClientService.SetUserOverrideBool(_config.CtxSettingsCategory, _config.CtxSettingsName, (bool)(object)value, null, ref error);
@@ -461,10 +465,11 @@ namespace Obrotro.Settings.Handlers
             catch (Exception ex)
             {
             }
+            return error == null;
         }
 
         /// <summary>
-        /// Throws on write failure, which is the only way ApplySettingChange can fail.
+        /// Throws on write failure, which fails ApplySettingChange.
         /// </summary>
         private void ApplyRegistryChange(T value)
         {
