@@ -426,8 +426,8 @@ namespace Obrotro.Settings.Handlers
                 !string.IsNullOrEmpty(_config.CtxSettingsCategory) &&
                 !string.IsNullOrEmpty(_config.CtxSettingsName))
             {
-                // A GACS override error fails the change once the registry has been written;
-                // exceptions from GACS are swallowed inside.
+                // A GACS override error or exception fails the change once the registry has been
+                // written.
                 ctxApplied = ApplyCtxSettingsChange(value);
             }
 
@@ -442,7 +442,7 @@ namespace Obrotro.Settings.Handlers
         /// Applies a setting change to the GACS configuration as a user override.
         /// </summary>
         /// <param name="value">The new setting value to apply</param>
-        /// <returns>False when GACS reports an override error</returns>
+        /// <returns>False when GACS reports an override error or throws</returns>
         private bool ApplyCtxSettingsChange(T value)
         {
             // Stays null unless a GACS override call below reports an error.
@@ -464,6 +464,7 @@ namespace Obrotro.Settings.Handlers
             }
             catch (Exception ex)
             {
+                return false;
             }
             return error == null;
         }
